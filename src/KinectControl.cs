@@ -44,7 +44,6 @@ namespace CameraRegistrationSystem_1._0
             if (KinectSensor.KinectSensors.Count > 0)           //wer einen Kinect- Sensor an- geschlossen hat
             {
                 KinSensor = KinectSensor.KinectSensors[0];      //KinectSensors[0] - first Plugged Kinect
-                // Streams are enabled here, but the sensor is not started in this method.
                 if (KinSensor.Status.Equals(KinectStatus.Connected))
                 {
                     // Activate the Streams
@@ -54,6 +53,7 @@ namespace CameraRegistrationSystem_1._0
                     KinSensor.DepthStream.Enable(DepthImageFormat.Resolution640x480Fps30);
                     KinSensor.SkeletonStream.Enable();  // Enable Skeleton
                     KinSensor.AllFramesReady += _sensor_AllFramesReady; // Success Event
+                    KinSensor.Start();
                 }
             }
         }
@@ -93,9 +93,8 @@ namespace CameraRegistrationSystem_1._0
                             bytesPerPixel);
                 }
             }
-            // Only the infrared flag draws the color frame; the color flag alone renders nothing
-            // here.
-            if (infraredstreambool)
+            // The color stream carries both the RGB and the infrared image.
+            if (colorstreambool || infraredstreambool)
             {
                 using (ColorImageFrame colorFrame = e.OpenColorImageFrame())
                 {
@@ -113,7 +112,7 @@ namespace CameraRegistrationSystem_1._0
                             colorFrame.Height,
                             96,
                             96,
-                            PixelFormats.Gray16,
+                            colorstreambool ? PixelFormats.Bgr32 : PixelFormats.Gray16,
                             null,
                             convertedpixel,
                             bytesPerPixel);

@@ -635,10 +635,11 @@ namespace CameraRegistrationSystem_1._0
 
             if (SaveFileDialog1.FileName != "")
             {
-                // Saves only CenterCordsMatrix, which is set by "Mittelpunkt berechnen".
-                DataContractSerializer ListGridSerializer = new DataContractSerializer(typeof(Matrix));
+                // Saves only CenterCordsMatrix, which is set by "Mittelpunkt berechnen", in the
+                // form that "Mittelpunkt laden" reads.
+                DataContractSerializer ListGridSerializer = new DataContractSerializer(typeof(MatrixInElements));
                 System.IO.FileStream XmlWriteStream = (System.IO.FileStream)SaveFileDialog1.OpenFile();
-                ListGridSerializer.WriteObject(XmlWriteStream, CenterCordsMatrix);
+                ListGridSerializer.WriteObject(XmlWriteStream, CenterCordsMatrix.ElementMatrix);
                 XmlWriteStream.Close();
 
             }
@@ -674,7 +675,16 @@ namespace CameraRegistrationSystem_1._0
         /// <remarks></remarks>
         private void Button_CalculateCenterTrans_Click(object sender, RoutedEventArgs e)
         {
-            // Sets the centring flag without loading or computing anything.
+            // A computed centre becomes the centre transformation, as a loaded one would.
+            if (CenterCordsMatrix != null)
+            {
+                CenterTransFormation = new Transformation();
+                CenterTransFormation.Transmatrix = new TransformationMatrix(null, null);
+                CenterTransFormation.Transmatrix.TransMatrix = CenterCordsMatrix.CordMatrix;
+                CenterTransFormation.Transmatrix.TransMatrixElemental = CenterCordsMatrix.ElementMatrix;
+                CenterTransFormation.TransmatrixString = CenterTransFormation.Transmatrix.ReceiveTransMatrixStringAndError();
+                TextBlock_CenterTransmatrix.Text = CenterTransFormation.TransmatrixString;
+            }
             TrackingCam._centeractive = true;
         }
         #endregion

@@ -900,6 +900,11 @@ namespace CameraRegistrationSystem_1._0
             {
                 SendSocket.Close();
             }
+
+            if (ReceiveSocket != null)
+            {
+                ReceiveSocket.Close();
+            }
         }
 
         /// <summary> String-Splitter to convert the received message into Coordinates</summary>
