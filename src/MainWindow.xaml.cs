@@ -85,7 +85,7 @@ namespace CameraRegistrationSystem_1._0
 
             // Starten des TrackingSystems
 
-            TrackingCam.ConnectSocket("192.168.0.129", 12345, this);
+            TrackingCam.ConnectSocket(System.Configuration.ConfigurationManager.AppSettings["TrackingSystemAddress"], 12345, this);
 
             // The socket is connected first, then the receive loop runs on its own thread.
             TrackingThread = new Thread(TrackingCam.SocketSendReceive);
