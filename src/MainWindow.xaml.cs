@@ -350,17 +350,17 @@ namespace CameraRegistrationSystem_1._0
             SaveFileDialog1.ShowDialog();
             if (SaveFileDialog1.FileName != "")
             {
-                // This is the same list object as ListDataGrid1Cords, not a copy. Nulling the
-                // coordinates below therefore also clears the Kinect and tracking columns in the
-                // live table. The file keeps only the clicked image points.
-                List<DataGridCords> DataGridwithMapCords = ListDataGrid1Cords;
-                foreach (DataGridCords cords in DataGridwithMapCords)
+                // New rows that carry only the clicked image points, so the live table keeps its
+                // coordinates.
+                List<DataGridCords> DataGridwithMapCords = new List<DataGridCords>();
+                foreach (DataGridCords cords in ListDataGrid1Cords)
                 {
                     // Files written here carry null Kinect coordinates. The evaluation loader
                     // reads KinectKameraCords.tX from every row, so it needs a file saved with
                     // "Tabelle speichern" instead.
-                    cords.KinectKameraCords = null;
-                    cords.TrackingKameraCords = null;
+                    DataGridCords mapCords = new DataGridCords();
+                    mapCords.MapPointCords = cords.MapPointCords;
+                    DataGridwithMapCords.Add(mapCords);
 
                 }
 
@@ -417,10 +417,11 @@ namespace CameraRegistrationSystem_1._0
                     DataGridCord.TrackingKameraCords = null;
                     
 
+                    // The delegate gets the value of counter at this iteration.
+                    int rowIndex = counter;
                     ThreadStart ThreadKinectCordsTranstest2 = delegate()
                     {
-                        // The lambda captures counter itself, not its value at this iteration.
-                        KinectCam.PointToSkelTrans(DataGridCord.MapPointCords, counter);
+                        KinectCam.PointToSkelTrans(DataGridCord.MapPointCords, rowIndex);
                         return;
                     };
 
@@ -747,7 +748,7 @@ namespace CameraRegistrationSystem_1._0
 
         /// <summary>
         /// EventHandler für den Button_CalculateEvalu-Button zum Starten der Evaluirung
-        ///  -> Umwandlung der Kinectkoordinaten mit Hilfe der Affintransformationsmatrix
+        ///  -> Umwandlung der Trackingkoordinaten mit Hilfe der Affintransformationsmatrix
         ///  -> Ausgabe dieser Werte
         ///  -> Abgleichung der als Referenz zum Vergleich verwendeten, bestimmten Kinectkoordinaten
         /// </summary>
@@ -761,9 +762,11 @@ namespace CameraRegistrationSystem_1._0
                 for (int i = 0; i < ListDataGrid3Evalu.Count; i++)
                 {
                     Matrix KinectCordMatrix = new Matrix();
-                    // Each row's Kinect coordinates are pushed through the current affine matrix.
-                    // The result is compared against the same row's KinectKameraCords.
-                    KinectCordMatrix = BasicTransFormation.CallculateCordsWithTransMatrix(ListDataGrid3Evalu[i].KinectKameraCords);
+                    // Each row's tracking pose is carried into the Kinect frame as in the tracking
+                    // loop. The result is compared against the same row's KinectKameraCords.
+                    Matrix TrackCordMatrix = new Matrix();
+                    TrackCordMatrix.CordstoMatrix(ListDataGrid3Evalu[i].TrackingKameraCords);
+                    KinectCordMatrix = BasicTransFormation.CallculateCordsMatrixWithTransMatrix(TrackCordMatrix);
 
                     // Cords holds the transformed coordinates.
                     ListDataGrid3Evalu[i].KinectCalculatedCords = KinectCordMatrix.Cords;
