@@ -67,11 +67,13 @@ namespace CameraRegistrationSystem_1._0
                 }
 
                 // Buffers are replaced every frame, so PointToSkelTrans always reads the latest
-                // depth data from another thread.
+                // depth data from another thread. A new buffer is filled before it replaces the
+                // old one.
                 Skelpoints = new SkeletonPoint[depthFrame.Height * depthFrame.Width];
-                Depthpixel = new DepthImagePixel[depthFrame.Height * depthFrame.Width];
+                DepthImagePixel[] depthpixel = new DepthImagePixel[depthFrame.Height * depthFrame.Width];
 
-                depthFrame.CopyDepthImagePixelDataTo(Depthpixel);
+                depthFrame.CopyDepthImagePixelDataTo(depthpixel);
+                Depthpixel = depthpixel;
                 // Maps every depth pixel to a 3D skeleton point with the same index layout as
                 // Depthpixel.
                 KinSensor.CoordinateMapper.MapDepthFrameToSkeletonFrame(DepthImageFormat.Resolution640x480Fps30, Depthpixel, Skelpoints);
@@ -156,9 +158,9 @@ namespace CameraRegistrationSystem_1._0
             //calculates a greyvalue according to the difference between depth1 and depth2
             private byte CalculateintensityFromDifference(int depth1, int depth2)
             {
-                // The cast keeps only the low 8 bits of the product: a difference of 1 gives 255,
-                // 2 gives 254 (510 mod 256), so large depth jumps do not yield bright values.
-                return ((byte)(255 * Math.Abs(depth1 - depth2)));
+                // A difference of one unit or more gives 255, the brightest value; equal depths
+                // give 0.
+                return ((byte)Math.Min(255, 255 * Math.Abs(depth1 - depth2)));
             }
 
 
@@ -538,15 +540,20 @@ namespace CameraRegistrationSystem_1._0
                 Thread TrackingThread = new Thread(OnePointTracking.ProcessBuffer); // Thread for Motioncaputre                  
                 TrackingThread.Start();
 
-                // Busy loop without delay: it re-reads the same clicked pixel as new frames
-                // replace Depthpixel, and never ends while that pixel has no known depth.
-                while (!EndFlag)
+                // Re-reads the same clicked pixel about once a frame as new frames replace
+                // Depthpixel. It gives up once there has been no frame, or no known depth at that
+                // pixel, for 30 reads in a row (about a second); the row then keeps no Kinect
+                // coordinates.
+                int unknownreads = 0;
+                while (!EndFlag && unknownreads < 30)
                 {
+                    DepthImagePixel[] depthpixel = Depthpixel;
                     // Index is x plus y times 640, valid only for clicks inside the 640x480 image;
                     // other positions throw.
-                    if (Depthpixel[Convert.ToInt16(pos.X) + Convert.ToInt16(pos.Y) * 640].IsKnownDepth == true)
+                    if (depthpixel != null && depthpixel[Convert.ToInt16(pos.X) + Convert.ToInt16(pos.Y) * 640].IsKnownDepth == true)
                     {
-                        dePoint.Depth = (int)(Depthpixel[Convert.ToInt16(pos.X) + Convert.ToInt16(pos.Y) * 640].Depth);
+                        unknownreads = 0;
+                        dePoint.Depth = (int)(depthpixel[Convert.ToInt16(pos.X) + Convert.ToInt16(pos.Y) * 640].Depth);
                         dePoint.X = (int)(Convert.ToInt16(pos.X));
                         dePoint.Y = (int)(Convert.ToInt16(pos.Y));
 
@@ -558,9 +565,17 @@ namespace CameraRegistrationSystem_1._0
                         EndCords = OnePointTracking.ReceiveEndPointCoordinates();      //Empfange Endkoordinaten vom Mocap- Objekt
                         EndFlag = OnePointTracking.ReceiveEndPointStatus();            //Endflag zum Schließen der While- Schleife          
                     }
+                    else
+                    {
+                        unknownreads++;
+                    }
+                    Thread.Sleep(33); // about one depth frame
                 } // aus dem while rauskommen;
                 // Runs after the detector signals the end, so EndCords holds its final result.
-                SendtoGUI(MCCords, EndCords, H_Index);
+                if (EndFlag)
+                {
+                    SendtoGUI(MCCords, EndCords, H_Index);
+                }
                 // The worker thread is aborted rather than signalled to end.
                 TrackingThread.Abort();
                 System.Threading.Thread.Sleep(1000); // one second pause
