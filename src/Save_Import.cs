@@ -174,10 +174,10 @@ namespace CameraRegistrationSystem_1._0
             {
                 for (var matrixcolum = 0; matrixcolum < 4; matrixcolum++)
                 {
-                    // Each element is cut to its first 8 characters for display. Long values
-                    // therefore lose digits, or an exponent such as "E-05".
+                    // Each element is cut to its first 8 characters for display, so long values
+                    // lose digits. A value with an exponent such as "E-05" is shown whole.
                     var matrixelement = Convert.ToString(TransMatrix.GetElement(matrixrow, matrixcolum));
-                    if (matrixelement.Length > 8)
+                    if (matrixelement.Length > 8 && !matrixelement.Contains("E"))
                     {
                         matrixelement = matrixelement.Remove(8);
                     }
@@ -315,7 +315,8 @@ namespace CameraRegistrationSystem_1._0
                 for (var matrixcolum = 0; matrixcolum < 4; matrixcolum++)
                 {
                     var matrixelement = Convert.ToString(CordMatrix.GetElement(matrixrow, matrixcolum));
-                    if (matrixelement.Length > 8)
+                    // As in ReceiveTransMatrixStringAndError, a value with an exponent is shown whole.
+                    if (matrixelement.Length > 8 && !matrixelement.Contains("E"))
                     {
                         matrixelement = matrixelement.Remove(8);
                     }
@@ -679,7 +680,17 @@ namespace CameraRegistrationSystem_1._0
                 try
                 {
                     //start sendsocket in seperate thread for async sending over 54321
-                    SendSocket = ServerSocket.Accept();
+                    var AcceptedSocket = ServerSocket.Accept();
+                    // A new client replaces the previous one, whose sender thread and socket end.
+                    if (SocketSenderThread != null)
+                    {
+                        SocketSenderThread.Abort();
+                    }
+                    if (SendSocket != null)
+                    {
+                        SendSocket.Close();
+                    }
+                    SendSocket = AcceptedSocket;
                     SocketSenderThread = new Thread(ServerSend);
                     SocketSenderThread.Start();
                 }
@@ -699,7 +710,8 @@ namespace CameraRegistrationSystem_1._0
                 var enc = new System.Text.ASCIIEncoding();
                 while (true)
                 {
-                    if (SendSocket != null)
+                    // Nothing is sent before a transformation has given SendMatrix.
+                    if (SendSocket != null && SendMatrix != null)
                     {
                         // The wire format is "%" followed by the 16 elements row by row, separated
                         // by ";" and ending with "$". The translation column is divided by 1000.
@@ -727,9 +739,9 @@ namespace CameraRegistrationSystem_1._0
                         SendSocket.Send(sendMessage, sendMessage.Length, SocketFlags.None);
 
                         Console.WriteLine(sendstring);
-                        // The pose is resent about every 50 ms, whether or not it has changed.
-                        Thread.Sleep(50);
                     }
+                    // The pose is resent about every 50 ms, whether or not it has changed.
+                    Thread.Sleep(50);
                 }
             }
             catch (Exception ex)
@@ -750,12 +762,25 @@ namespace CameraRegistrationSystem_1._0
                     var receiveBytes = ReceiveSocket.Receive(receiveMessage, receiveMessage.Length,
                         SocketFlags.None); //receive from kinecttab
 
+                    // Zero bytes: the tracking system closed the connection, which also ends the
+                    // loop in SocketSendReceive.
+                    if (receiveBytes == 0)
+                    {
+                        ReceiveSocket.Shutdown(SocketShutdown.Both);
+                        ReceiveSocket.Close();
+                        break;
+                    }
+
                     message = System.Text.Encoding.ASCII.GetString(receiveMessage, 0, receiveBytes);
 
                     // This field is written by this thread and read by the loop in
                     // SocketSendReceive without a lock, and the reader only ever sees a whole
-                    // reference.
-                    TCCords = StringSplitter(message);
+                    // reference. A message that does not parse leaves the last pose in place.
+                    var ParsedCords = StringSplitter(message);
+                    if (ParsedCords != null)
+                    {
+                        TCCords = ParsedCords;
+                    }
                     Thread.Sleep(50); //wait for queue from the kinecttab
                 }
             }
@@ -807,13 +832,19 @@ namespace CameraRegistrationSystem_1._0
 
                 var TCCordsReceiveThread = new Thread(TCCordRecive);
                 TCCordsReceiveThread.Start();
-                // This gives the receive thread time to parse a first message, so TCCords is not
-                // null when the loop reads it.
+                // This gives the receive thread time to parse a first message.
                 Thread.Sleep(300);
 
 
                 while (ReceiveSocket.Connected)
                 {
+                    // Until a first message has been parsed, TCCords is null and there is nothing
+                    // to pass on.
+                    if (TCCords == null)
+                    {
+                        Thread.Sleep(50);
+                        continue;
+                    }
                     TCFilterClass.SendNewCoordinates(TCCords);
                     var TCFilterEndCoordinates = TCFilterClass.ReceiveEndPointCoordinates();
                     var TCFilterNumberfound = TCFilterClass.ReceiveNumberfound();
@@ -890,6 +921,11 @@ namespace CameraRegistrationSystem_1._0
             {
                 TCFilterThread.Abort();
             }
+
+            if (SocketSenderThread != null)
+            {
+                SocketSenderThread.Abort();
+            }
             
             if (ServerSocket != null)
             {
@@ -912,7 +948,7 @@ namespace CameraRegistrationSystem_1._0
         {
             // The expected format is "name;v1;...;v8;v9\n": ten fields, with the first nine ending
             // in ";" and the last ending in a newline. A missing delimiter makes IndexOf return
-            // -1, Substring throws, and the placeholder named "Null" is returned instead.
+            // -1, Substring throws, and null is returned instead.
             var stringsplit = new string[10];
             var doublesplit = new double[10];
             try
@@ -949,7 +985,7 @@ namespace CameraRegistrationSystem_1._0
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
-                return new Coordinates("Null", 0, 0, 0, 0, 0, 0, 0, 0, 0);
+                return null;
             }
         }
     }

@@ -66,5 +66,20 @@ namespace CameraRegistrationSystem_1._0.Tests
             // Distances 0, 1, 3 and 0.
             Assert.Equal(1, transformation.Error, 6);
         }
+
+        [Fact]
+        public void DisplayedMatricesKeepTheExponentOfTinyElements()
+        {
+            var source = Source();
+            var transformation = new TransformationMatrix(source, Carried(source));
+            transformation.TransMatrix.SetElement(0, 2, 1.2345e-7);
+            var pose = new Matrix();
+            pose.CordMatrix.SetElement(2, 0, -3.25e-9);
+            pose.CordMatrix.SetElement(1, 0, 0.123456789);
+
+            Assert.Contains(" " + Convert.ToString(1.2345e-7) + " ;", transformation.ReceiveTransMatrixStringAndError());
+            Assert.Contains("\n" + Convert.ToString(-3.25e-9) + " ;", pose.ReceiveMatrixString());
+            Assert.Contains("\n" + Convert.ToString(0.123456789).Remove(8) + " ;", pose.ReceiveMatrixString());
+        }
     }
 }
