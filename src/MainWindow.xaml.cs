@@ -151,7 +151,9 @@ namespace CameraRegistrationSystem_1._0
             
             //Berechnung der Kinectkoordinaten
 
-            ThreadStart ThreadKinectCordsTrans = new ThreadStart(() =>KinectCam.PointToSkelTrans(clickpoint,ListDataGrid1Cords.Count));
+            // The row number is taken now, not when the thread runs.
+            int rowIndex = ListDataGrid1Cords.Count;
+            ThreadStart ThreadKinectCordsTrans = new ThreadStart(() =>KinectCam.PointToSkelTrans(clickpoint,rowIndex));
             Thread T_ThreadKinectCordsTrans = new Thread(ThreadKinectCordsTrans);
             T_ThreadKinectCordsTrans.Start();
             
@@ -313,12 +315,14 @@ namespace CameraRegistrationSystem_1._0
             {
 
                 DataContractSerializer ListGridSerializer = new DataContractSerializer(typeof(List<DataGridCords>));
-                System.IO.FileStream XmlReadStream = (System.IO.FileStream)OpenFileDialog1.OpenFile();
-                // If the dialog is cancelled, the previous list is kept, and the code below only
-                // rebinds and redraws it.
-                ListDataGrid1Cords = new List<DataGridCords>();
-                ListDataGrid1Cords = (List<DataGridCords>)ListGridSerializer.ReadObject(XmlReadStream);
-                XmlReadStream.Close();
+                using (System.IO.FileStream XmlReadStream = (System.IO.FileStream)OpenFileDialog1.OpenFile())
+                {
+                    // If the dialog is cancelled, the previous list is kept, and the code below
+                    // only rebinds and redraws it.
+                    ListDataGrid1Cords = new List<DataGridCords>();
+                    ListDataGrid1Cords = (List<DataGridCords>)ListGridSerializer.ReadObject(XmlReadStream);
+                    XmlReadStream.Close();
+                }
             }
             // ItemsSource is set again because a new list object was assigned on load. The grid
             // would otherwise still show the old list.
@@ -396,11 +400,13 @@ namespace CameraRegistrationSystem_1._0
             {
 
                 DataContractSerializer ListGridSerializer = new DataContractSerializer(typeof(List<DataGridCords>));
-                System.IO.FileStream XmlReadStream = (System.IO.FileStream)OpenFileDialog1.OpenFile();
-                // A new list object is assigned, so the grid has to be rebound below.
-                ListDataGrid1Cords = new List<DataGridCords>();
-                ListDataGrid1Cords = (List<DataGridCords>)ListGridSerializer.ReadObject(XmlReadStream);
-                XmlReadStream.Close();
+                using (System.IO.FileStream XmlReadStream = (System.IO.FileStream)OpenFileDialog1.OpenFile())
+                {
+                    // A new list object is assigned, so the grid has to be rebound below.
+                    ListDataGrid1Cords = new List<DataGridCords>();
+                    ListDataGrid1Cords = (List<DataGridCords>)ListGridSerializer.ReadObject(XmlReadStream);
+                    XmlReadStream.Close();
+                }
             }
             DataGrid1PointCoordinates.ItemsSource = ListDataGrid1Cords;
 
@@ -448,9 +454,9 @@ namespace CameraRegistrationSystem_1._0
         private void Button_TransMatrixBerechnen_Click(object sender, RoutedEventArgs e)
         {
         
-            // Only the first row is checked for tracking coordinates before the matrix is computed
-            // from the whole list.
-            if (ListDataGrid1Cords.Count > 0 && ListDataGrid1Cords[0].TrackingKameraCords != null)
+            // Every row needs tracking and Kinect coordinates before the matrix is computed from
+            // the whole list.
+            if (ListDataGrid1Cords.Count > 0 && ListDataGrid1Cords.All(cords => cords.TrackingKameraCords != null && cords.KinectKameraCords != null))
             {
                 BasicTransFormation = new Transformation();
                 BasicTransFormation.CalculateTransMatrixWithDataGridCords(this,ListDataGrid1Cords);
@@ -487,12 +493,13 @@ namespace CameraRegistrationSystem_1._0
         private void Button_TransSerialisierenLoad_Click(object sender, RoutedEventArgs e)
         {
             //Erneut erstellen, da es sich bei BasicTransFormation nur um eine Referenz auf BasicTransFormation handelt
-            BasicTransFormation = new Transformation();
-            // The loaded matrix replaces any previously computed one.
-            BasicTransFormation.LoadTransMatrixXML();
-            TextBlock_Transmatrix.Text = BasicTransFormation.TransmatrixString;
-            if (BasicTransFormation != null)
+            Transformation LoadedTransFormation = new Transformation();
+            LoadedTransFormation.LoadTransMatrixXML();
+            // The loaded matrix replaces any previously computed one; a cancelled dialog keeps it.
+            if (LoadedTransFormation.Transmatrix != null)
             {
+                BasicTransFormation = LoadedTransFormation;
+                TextBlock_Transmatrix.Text = BasicTransFormation.TransmatrixString;
                 TrackingCam._transactive = true;
             }
 
@@ -510,10 +517,14 @@ namespace CameraRegistrationSystem_1._0
         private void Button_AddCornerTrackingCords_Click(object sender, RoutedEventArgs e)
         {
 
-            DataGridTrackingCords cornerCords = new DataGridTrackingCords();
-            // Takes the latest tracking coordinates as they are at the moment of the click.
-            cornerCords.TrackingKameraCords = TCEndDetCords;
-            ListDataGrid2CornerCords.Add(cornerCords);
+            // Takes the latest tracking coordinates as they are at the moment of the click, once
+            // a first tracking frame has brought some.
+            if (TCEndDetCords != null)
+            {
+                DataGridTrackingCords cornerCords = new DataGridTrackingCords();
+                cornerCords.TrackingKameraCords = TCEndDetCords;
+                ListDataGrid2CornerCords.Add(cornerCords);
+            }
             DataGrid2CornerCoordinates.Items.Refresh();
 
 
@@ -557,12 +568,16 @@ namespace CameraRegistrationSystem_1._0
         /// <remarks></remarks>
         public void Button_SetTrackStarPos_Click(object sender, RoutedEventArgs e)
         {
-            //-> Erzeugen einer Kopie der Tracking-Koordinaten
-            Coordinates TrackKoords = new Coordinates("TPC", 2, TCEndDetCords.tX, TCEndDetCords.tY, TCEndDetCords.tZ, TCEndDetCords.q0, TCEndDetCords.qX, TCEndDetCords.qY, TCEndDetCords.qZ, 0);
-            TextBlock_TrackPos.Text = TrackKoords.Output();
-            TrackCordsMatrix = new Matrix();
-            // The start pose is kept as a matrix.
-            TrackCordsMatrix.CordstoMatrix(TrackKoords);
+            // Before the first tracking frame there is no pose to take.
+            if (TCEndDetCords != null)
+            {
+                //-> Erzeugen einer Kopie der Tracking-Koordinaten
+                Coordinates TrackKoords = new Coordinates("TPC", 2, TCEndDetCords.tX, TCEndDetCords.tY, TCEndDetCords.tZ, TCEndDetCords.q0, TCEndDetCords.qX, TCEndDetCords.qY, TCEndDetCords.qZ, 0);
+                TextBlock_TrackPos.Text = TrackKoords.Output();
+                TrackCordsMatrix = new Matrix();
+                // The start pose is kept as a matrix.
+                TrackCordsMatrix.CordstoMatrix(TrackKoords);
+            }
         }
 
         /// <summary>
@@ -577,6 +592,11 @@ namespace CameraRegistrationSystem_1._0
         /// <remarks></remarks>
         public void Button_CalculateCenter_Click(object sender, RoutedEventArgs e)
         {
+            // Without corner rows there is no centre to average.
+            if (ListDataGrid2CornerCords.Count == 0)
+            {
+                return;
+            }
             //Berechnung der Mittelpunktskoordinaten
             //Mittelwertgerechnung
             double X = 0;
@@ -634,10 +654,10 @@ namespace CameraRegistrationSystem_1._0
             SaveFileDialog1.ShowDialog();
 
 
-            if (SaveFileDialog1.FileName != "")
+            // There is nothing to save before "Mittelpunkt berechnen" has set CenterCordsMatrix.
+            if (SaveFileDialog1.FileName != "" && CenterCordsMatrix != null)
             {
-                // Saves only CenterCordsMatrix, which is set by "Mittelpunkt berechnen", in the
-                // form that "Mittelpunkt laden" reads.
+                // Saves only CenterCordsMatrix in the form that "Mittelpunkt laden" reads.
                 DataContractSerializer ListGridSerializer = new DataContractSerializer(typeof(MatrixInElements));
                 System.IO.FileStream XmlWriteStream = (System.IO.FileStream)SaveFileDialog1.OpenFile();
                 ListGridSerializer.WriteObject(XmlWriteStream, CenterCordsMatrix.ElementMatrix);
@@ -655,12 +675,14 @@ namespace CameraRegistrationSystem_1._0
         private void Button_LoadCenter_Click(object sender, RoutedEventArgs e)
         {
             //Erneut erstellen, da es sich bei CenterTransFormation nur um eine Referenz handelt
-            CenterTransFormation = new Transformation();
-            // The loaded matrix becomes the centre transformation.
-            CenterTransFormation.LoadTransMatrixXML();
-            TextBlock_CenterTransmatrix.Text = CenterTransFormation.TransmatrixString;
-            if (CenterTransFormation != null)
+            Transformation LoadedTransFormation = new Transformation();
+            LoadedTransFormation.LoadTransMatrixXML();
+            // The loaded matrix becomes the centre transformation; a cancelled dialog keeps the
+            // previous one.
+            if (LoadedTransFormation.Transmatrix != null)
             {
+                CenterTransFormation = LoadedTransFormation;
+                TextBlock_CenterTransmatrix.Text = CenterTransFormation.TransmatrixString;
                 // Once this flag is set, centring is applied on the tracking side.
                 TrackingCam._centeractive = true;
             }
@@ -686,7 +708,11 @@ namespace CameraRegistrationSystem_1._0
                 CenterTransFormation.TransmatrixString = CenterTransFormation.Transmatrix.ReceiveTransMatrixStringAndError();
                 TextBlock_CenterTransmatrix.Text = CenterTransFormation.TransmatrixString;
             }
-            TrackingCam._centeractive = true;
+            // Centring needs a centre transformation, computed above or loaded.
+            if (CenterTransFormation != null)
+            {
+                TrackingCam._centeractive = true;
+            }
         }
         #endregion
 
@@ -714,10 +740,11 @@ namespace CameraRegistrationSystem_1._0
             if (OpenFileDialog1.FileName != "")
             {
                 DataContractSerializer ListGridSerializer = new DataContractSerializer(typeof(List<DataGridCords>));
-                System.IO.FileStream XmlReadStream = (System.IO.FileStream)OpenFileDialog1.OpenFile();
-                
-                ListDataGridCords_MapPoints = (List<DataGridCords>)ListGridSerializer.ReadObject(XmlReadStream);
-                XmlReadStream.Close();
+                using (System.IO.FileStream XmlReadStream = (System.IO.FileStream)OpenFileDialog1.OpenFile())
+                {
+                    ListDataGridCords_MapPoints = (List<DataGridCords>)ListGridSerializer.ReadObject(XmlReadStream);
+                    XmlReadStream.Close();
+                }
             }
 
             Canvas4Image1.Children.Clear();
@@ -735,11 +762,14 @@ namespace CameraRegistrationSystem_1._0
                 ListDataGrid3Evalu[i].MapPointCords = ListDataGridCords_MapPoints[i].MapPointCords;
                 ListDataGrid3Evalu[i].KinectKameraCords = ListDataGridCords_MapPoints[i].KinectKameraCords;
                 ListDataGrid3Evalu[i].TrackingKameraCords = ListDataGridCords_MapPoints[i].TrackingKameraCords;
-                // Every loaded row must have KinectKameraCords set, because tX, tY and tZ are read
-                // from it directly.
-                ListDataGrid3Evalu[i].tX = ListDataGridCords_MapPoints[i].KinectKameraCords.tX;
-                ListDataGrid3Evalu[i].tY = ListDataGridCords_MapPoints[i].KinectKameraCords.tY;
-                ListDataGrid3Evalu[i].tZ = ListDataGridCords_MapPoints[i].KinectKameraCords.tZ;
+                // Rows without Kinect coordinates, such as those of a map point file, keep tX, tY
+                // and tZ at 0.
+                if (ListDataGridCords_MapPoints[i].KinectKameraCords != null)
+                {
+                    ListDataGrid3Evalu[i].tX = ListDataGridCords_MapPoints[i].KinectKameraCords.tX;
+                    ListDataGrid3Evalu[i].tY = ListDataGridCords_MapPoints[i].KinectKameraCords.tY;
+                    ListDataGrid3Evalu[i].tZ = ListDataGridCords_MapPoints[i].KinectKameraCords.tZ;
+                }
             }
             DataGrid3EvaluGrid.ItemsSource = ListDataGrid3Evalu;
             DataGrid3EvaluGrid.Items.Refresh();
@@ -761,6 +791,11 @@ namespace CameraRegistrationSystem_1._0
             {
                 for (int i = 0; i < ListDataGrid3Evalu.Count; i++)
                 {
+                    // A row needs both coordinates to be compared.
+                    if (ListDataGrid3Evalu[i].TrackingKameraCords == null || ListDataGrid3Evalu[i].KinectKameraCords == null)
+                    {
+                        continue;
+                    }
                     Matrix KinectCordMatrix = new Matrix();
                     // Each row's tracking pose is carried into the Kinect frame as in the tracking
                     // loop. The result is compared against the same row's KinectKameraCords.
@@ -831,22 +866,23 @@ namespace CameraRegistrationSystem_1._0
         private void Button_Zeug_Einlesen_Click(object sender, RoutedEventArgs e)
         {
             //BackTrafo ermitteln
-            BasicTransFormation = new Transformation();
-            BasicTransFormation.LoadTransMatrixXML();
-            // Inverts the loaded matrix in place, using the same matrix as source and target. From
-            // here on, BasicTransFormation holds the back transformation and no longer the one
-            // that was loaded.
-            vtkMatrix4x4.Invert(BasicTransFormation.Transmatrix.TransMatrix, BasicTransFormation.Transmatrix.TransMatrix);
-            // The display string is rebuilt from the inverted matrix. Without this, the text block
-            // would still show the matrix as it was loaded.
-            BasicTransFormation.TransmatrixString = BasicTransFormation.Transmatrix.ReceiveTransMatrixStringAndError();
-
-            TextBlock_Transmatrix.Text = BasicTransFormation.TransmatrixString;
-
-            if (BasicTransFormation != null)
+            Transformation LoadedTransFormation = new Transformation();
+            LoadedTransFormation.LoadTransMatrixXML();
+            // A cancelled dialog loads nothing and keeps the previous transformation.
+            if (LoadedTransFormation.Transmatrix != null)
             {
+                // Inverts the loaded matrix in place, using the same matrix as source and target.
+                // From here on, BasicTransFormation holds the back transformation and no longer
+                // the one that was loaded.
+                vtkMatrix4x4.Invert(LoadedTransFormation.Transmatrix.TransMatrix, LoadedTransFormation.Transmatrix.TransMatrix);
+                // The display string is rebuilt from the inverted matrix. Without this, the text
+                // block would still show the matrix as it was loaded.
+                LoadedTransFormation.TransmatrixString = LoadedTransFormation.Transmatrix.ReceiveTransMatrixStringAndError();
+                BasicTransFormation = LoadedTransFormation;
+
+                TextBlock_Transmatrix.Text = BasicTransFormation.TransmatrixString;
                 TrackingCam._transactive = true;
-            }  
+            }
 
         }
     }

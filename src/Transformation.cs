@@ -85,9 +85,11 @@ namespace CameraRegistrationSystem_1._0
             if (dialog.FileName != "")
             {
                DataContractSerializer ser = new DataContractSerializer(typeof(MatrixInElements));
-               FileStream writer = (FileStream)dialog.OpenFile();
-               ser.WriteObject(writer, Transmatrix.TransMatrixElemental);
-               writer.Close();
+               using (FileStream writer = (FileStream)dialog.OpenFile())
+               {
+                   ser.WriteObject(writer, Transmatrix.TransMatrixElemental);
+                   writer.Close();
+               }
             }
         }
           
@@ -95,29 +97,28 @@ namespace CameraRegistrationSystem_1._0
         internal void LoadTransMatrixXML()
         {
 
-            // The previous transform is replaced before the dialog opens, so cancelling still
-            // discards it.
-            Transmatrix = new TransformationMatrix(null, null);
             OpenFileDialog dialog = new OpenFileDialog();
             
             dialog.Filter = "XML Files |*.xml";
             dialog.Title = "Open a Xml File";            
             dialog.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory + @"\XMLs";
             dialog.ShowDialog();
+            // Only a chosen file replaces the transform; after a cancelled dialog Transmatrix
+            // stays as it was, null for a new Transformation.
             if (dialog.FileName != "")
             {
+                Transmatrix = new TransformationMatrix(null, null);
                 DataContractSerializer ser = new DataContractSerializer(typeof(MatrixInElements));
-                FileStream reader = (FileStream)dialog.OpenFile();
-                // The stream must hold a MatrixInElements written by the save method; any other
-                // XML makes ReadObject throw.
-                Transmatrix.TransMatrixElemental = (MatrixInElements)ser.ReadObject(reader);
-                reader.Close();
+                using (FileStream reader = (FileStream)dialog.OpenFile())
+                {
+                    // The stream must hold a MatrixInElements written by the save method; any
+                    // other XML makes ReadObject throw.
+                    Transmatrix.TransMatrixElemental = (MatrixInElements)ser.ReadObject(reader);
+                    reader.Close();
+                }
+                Transmatrix.TransMatrix = Transmatrix.TransMatrixElemental.ElementsToVTKMatrix4x4();
+                TransmatrixString = Transmatrix.ReceiveTransMatrixStringAndError();
             }
-
-            // Runs even when the dialog was cancelled, so the VTK matrix is then built from
-            // whatever element data the fresh object holds.
-            Transmatrix.TransMatrix = Transmatrix.TransMatrixElemental.ElementsToVTKMatrix4x4();
-            TransmatrixString = Transmatrix.ReceiveTransMatrixStringAndError();                  
         }   
     }
 }
