@@ -359,9 +359,8 @@ namespace CameraRegistrationSystem_1._0
                 List<DataGridCords> DataGridwithMapCords = new List<DataGridCords>();
                 foreach (DataGridCords cords in ListDataGrid1Cords)
                 {
-                    // Files written here carry null Kinect coordinates. The evaluation loader
-                    // reads KinectKameraCords.tX from every row, so it needs a file saved with
-                    // "Tabelle speichern" instead.
+                    // Files written here carry null Kinect coordinates, so the evaluation finds
+                    // nothing to compare in them; it needs a file saved with "Tabelle speichern".
                     DataGridCords mapCords = new DataGridCords();
                     mapCords.MapPointCords = cords.MapPointCords;
                     DataGridwithMapCords.Add(mapCords);
