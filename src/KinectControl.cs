@@ -13,7 +13,7 @@ namespace CameraRegistrationSystem_1._0
     /// </summary>
     class KinectControl
     {
-        #region Constructors
+        #region Fields
         KinectSensor KinSensor; //reference to the common sensor      
         SkeletonPoint[] Skelpoints;
         DepthImagePixel[] Depthpixel;
@@ -81,7 +81,7 @@ namespace CameraRegistrationSystem_1._0
                 //Select the Stream  that should be projected                
                 byte[] convertedpixel = GenerateDiffDotPixelStrem(depthFrame);
                 // Row stride in bytes: 640 pixels times 4 bytes gives 2560.
-                var bytesPerPixel = (depthFrame.Width * 4); // 4 bytes per pixel for Bgr32
+                var stride = depthFrame.Width * 4; // 4 bytes per pixel for Bgr32
 
                 if (depthstreambool)
                 {
@@ -92,7 +92,7 @@ namespace CameraRegistrationSystem_1._0
                             PixelFormats.Bgr32,
                             null,
                             convertedpixel,
-                            bytesPerPixel);
+                            stride);
                 }
             }
             // The color stream carries both the RGB and the infrared image.
@@ -107,7 +107,7 @@ namespace CameraRegistrationSystem_1._0
                     }
                     byte[] convertedpixel = new byte[colorFrame.PixelDataLength];
                     colorFrame.CopyPixelDataTo(convertedpixel);
-                    var bytesPerPixel = colorFrame.Width * colorFrame.BytesPerPixel;
+                    var stride = colorFrame.Width * colorFrame.BytesPerPixel;
 
                     _mainwindow.Image1.Source = BitmapSource.Create(
                             colorFrame.Width,
@@ -117,7 +117,7 @@ namespace CameraRegistrationSystem_1._0
                             colorstreambool ? PixelFormats.Bgr32 : PixelFormats.Gray16,
                             null,
                             convertedpixel,
-                            bytesPerPixel);
+                            stride);
                 }
             }
         }
@@ -138,7 +138,7 @@ namespace CameraRegistrationSystem_1._0
             {
                 // A nonzero player index marks a pixel belonging to a tracked person; those pixels
                 // also get blue, so people show as cyan instead of green.
-                int farestpixelacressed = rawdepthdata[i] & DepthImageFrame.PlayerIndexBitmask; //higher bits encode the depth, 3 lowest bits the player index
+                int playerindex = rawdepthdata[i] & DepthImageFrame.PlayerIndexBitmask; //higher bits encode the depth, 3 lowest bits the player index
                 int depth1 = rawdepthdata[i] >> DepthImageFrame.PlayerIndexBitmaskWidth;
                 // Neighbours across a row boundary are also compared, since the raw array is one
                 // flat sequence.
@@ -146,7 +146,7 @@ namespace CameraRegistrationSystem_1._0
 
                 byte intensity = CalculateintensityFromDifference(depth1, depth2);
                 convertedpixel[j + 1] = (intensity);                  // 1 byte for green
-                if (farestpixelacressed > 0)
+                if (playerindex > 0)
                 {
                     convertedpixel[j] = (intensity);                  // 1 byte for blue
                 }
@@ -553,9 +553,9 @@ namespace CameraRegistrationSystem_1._0
                     if (depthpixel != null && depthpixel[Convert.ToInt16(pos.X) + Convert.ToInt16(pos.Y) * 640].IsKnownDepth == true)
                     {
                         unknownreads = 0;
-                        dePoint.Depth = (int)(depthpixel[Convert.ToInt16(pos.X) + Convert.ToInt16(pos.Y) * 640].Depth);
-                        dePoint.X = (int)(Convert.ToInt16(pos.X));
-                        dePoint.Y = (int)(Convert.ToInt16(pos.Y));
+                        dePoint.Depth = depthpixel[Convert.ToInt16(pos.X) + Convert.ToInt16(pos.Y) * 640].Depth;
+                        dePoint.X = Convert.ToInt16(pos.X);
+                        dePoint.Y = Convert.ToInt16(pos.Y);
 
                         //Kameracoordinate in Skeletoncoordinate umwandeln
                         sPoint = KinSensor.CoordinateMapper.MapDepthPointToSkeletonPoint(DepthImageFormat.Resolution640x480Fps30, dePoint);
