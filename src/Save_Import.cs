@@ -39,9 +39,8 @@ namespace CameraRegistrationSystem_1._0
         /// <summary> Creating string for displaying coordinates</summary>
         public string Output()
         {
-            var output = bez + " ; " + vis + " ; " + tX + " ; " + tY + " ; " + tZ + " ; " + q0 + " ; " + qX + " ; " +
-                         qY + " ; " + qZ + " ; " + err;
-            return output;
+            return bez + " ; " + vis + " ; " + tX + " ; " + tY + " ; " + tZ + " ; " + q0 + " ; " + qX + " ; " +
+                   qY + " ; " + qZ + " ; " + err;
         }
     }
 
@@ -147,11 +146,9 @@ namespace CameraRegistrationSystem_1._0
             for (var i = 0; i < targetpoints.GetNumberOfPoints(); i++)
             {
                 //Extract Kinectpoint from Vector
-                double[] pointkinect = new double[3];
-                pointkinect = targetpoints.GetPoint(i);
+                double[] pointkinect = targetpoints.GetPoint(i);
                 //Extract TransformPoint from Vector
-                double[] pointcalcpoint = new double[3];
-                pointcalcpoint = transformpoints.GetPoint(i);
+                double[] pointcalcpoint = transformpoints.GetPoint(i);
                 //Calculating Euclidian(?) Distance for both points
                 errorpre = Math.Pow(Math.Abs(pointkinect[0] - pointcalcpoint[0]), 2.0)
                            + Math.Pow(Math.Abs(pointkinect[1] - pointcalcpoint[1]), 2.0)
@@ -254,55 +251,54 @@ namespace CameraRegistrationSystem_1._0
             Cords.tZ = InCordMatrix.GetElement(2, 3);
 
             //Converting rotationvector to quaternion
-            var rotation = InCordMatrix.GetElement(0, 0) + InCordMatrix.GetElement(1, 1) +
+            var trace = InCordMatrix.GetElement(0, 0) + InCordMatrix.GetElement(1, 1) +
                               InCordMatrix.GetElement(2, 2);
             //Implementing calculation method
-            if (rotation > 0)
+            if (trace > 0)
             {
-                // variable1 = 0.5 / sqrt(trace + 1), so q0 = 0.25 / variable1 = 0.5 * sqrt(trace +
+                // scale = 0.5 / sqrt(trace + 1), so q0 = 0.25 / scale = 0.5 * sqrt(trace +
                 // 1). For the identity matrix the trace is 3, so q0 = 1 and qX, qY and qZ are 0.
-                var variable1 = 0.5 / Math.Sqrt(rotation + 1);
-                Cords.q0 = 0.25 / variable1;
-                Cords.qX = (InCordMatrix.GetElement(2, 1) - InCordMatrix.GetElement(1, 2)) * variable1;
-                Cords.qY = (InCordMatrix.GetElement(0, 2) - InCordMatrix.GetElement(2, 0)) * variable1;
-                Cords.qZ = (InCordMatrix.GetElement(1, 0) - InCordMatrix.GetElement(0, 1)) * variable1;
+                var scale = 0.5 / Math.Sqrt(trace + 1);
+                Cords.q0 = 0.25 / scale;
+                Cords.qX = (InCordMatrix.GetElement(2, 1) - InCordMatrix.GetElement(1, 2)) * scale;
+                Cords.qY = (InCordMatrix.GetElement(0, 2) - InCordMatrix.GetElement(2, 0)) * scale;
+                Cords.qZ = (InCordMatrix.GetElement(1, 0) - InCordMatrix.GetElement(0, 1)) * scale;
             }
             else if (InCordMatrix.GetElement(0, 0) > InCordMatrix.GetElement(1, 1) &&
                      InCordMatrix.GetElement(0, 0) > InCordMatrix.GetElement(2, 2))
             {
                 // This branch runs when m00 is the largest diagonal element, so the radicand is
-                // positive. variable1 equals 4 * qX, which is why qX = 0.25 * variable1.
-                var variable1 = 2.0 * Math.Sqrt(1.0 + InCordMatrix.GetElement(0, 0) - InCordMatrix.GetElement(1, 1) -
+                // positive. scale equals 4 * qX, which is why qX = 0.25 * scale.
+                var scale = 2.0 * Math.Sqrt(1.0 + InCordMatrix.GetElement(0, 0) - InCordMatrix.GetElement(1, 1) -
                                                 InCordMatrix.GetElement(2, 2));
-                Cords.q0 = (InCordMatrix.GetElement(2, 1) - InCordMatrix.GetElement(1, 2)) / variable1;
-                Cords.qX = 0.25 * variable1;
-                Cords.qY = (InCordMatrix.GetElement(0, 1) + InCordMatrix.GetElement(1, 0)) / variable1;
-                Cords.qZ = (InCordMatrix.GetElement(0, 2) + InCordMatrix.GetElement(2, 0)) / variable1;
+                Cords.q0 = (InCordMatrix.GetElement(2, 1) - InCordMatrix.GetElement(1, 2)) / scale;
+                Cords.qX = 0.25 * scale;
+                Cords.qY = (InCordMatrix.GetElement(0, 1) + InCordMatrix.GetElement(1, 0)) / scale;
+                Cords.qZ = (InCordMatrix.GetElement(0, 2) + InCordMatrix.GetElement(2, 0)) / scale;
             }
             else if (InCordMatrix.GetElement(1, 1) > InCordMatrix.GetElement(2, 2))
             {
-                // This branch runs when m11 is the largest diagonal element. variable1 equals 4 *
+                // This branch runs when m11 is the largest diagonal element. scale equals 4 *
                 // qY.
-                var variable1 = 2.0 * Math.Sqrt(1.0 + InCordMatrix.GetElement(1, 1) - InCordMatrix.GetElement(0, 0) -
+                var scale = 2.0 * Math.Sqrt(1.0 + InCordMatrix.GetElement(1, 1) - InCordMatrix.GetElement(0, 0) -
                                                 InCordMatrix.GetElement(2, 2));
-                Cords.q0 = (InCordMatrix.GetElement(0, 2) - InCordMatrix.GetElement(2, 0)) / variable1;
-                Cords.qX = (InCordMatrix.GetElement(0, 1) + InCordMatrix.GetElement(1, 0)) / variable1;
-                Cords.qY = 0.25 * variable1;
-                Cords.qZ = (InCordMatrix.GetElement(1, 2) + InCordMatrix.GetElement(2, 1)) / variable1;
+                Cords.q0 = (InCordMatrix.GetElement(0, 2) - InCordMatrix.GetElement(2, 0)) / scale;
+                Cords.qX = (InCordMatrix.GetElement(0, 1) + InCordMatrix.GetElement(1, 0)) / scale;
+                Cords.qY = 0.25 * scale;
+                Cords.qZ = (InCordMatrix.GetElement(1, 2) + InCordMatrix.GetElement(2, 1)) / scale;
             }
             else
             {
-                // This branch runs when m22 is the largest diagonal element. variable1 equals 4 *
+                // This branch runs when m22 is the largest diagonal element. scale equals 4 *
                 // qZ.
-                var variable1 = 2.0 * Math.Sqrt(1.0 + InCordMatrix.GetElement(2, 2) - InCordMatrix.GetElement(0, 0) -
+                var scale = 2.0 * Math.Sqrt(1.0 + InCordMatrix.GetElement(2, 2) - InCordMatrix.GetElement(0, 0) -
                                                 InCordMatrix.GetElement(1, 1));
-                Cords.q0 = (InCordMatrix.GetElement(1, 0) - InCordMatrix.GetElement(0, 1)) / variable1;
-                Cords.qX = (InCordMatrix.GetElement(0, 2) + InCordMatrix.GetElement(2, 0)) / variable1;
-                Cords.qY = (InCordMatrix.GetElement(1, 2) + InCordMatrix.GetElement(2, 1)) / variable1;
-                Cords.qZ = 0.25 * variable1;
+                Cords.q0 = (InCordMatrix.GetElement(1, 0) - InCordMatrix.GetElement(0, 1)) / scale;
+                Cords.qX = (InCordMatrix.GetElement(0, 2) + InCordMatrix.GetElement(2, 0)) / scale;
+                Cords.qY = (InCordMatrix.GetElement(1, 2) + InCordMatrix.GetElement(2, 1)) / scale;
+                Cords.qZ = 0.25 * scale;
             }
-            //Creating copy of Matrix
-            CordMatrix = new vtkMatrix4x4();
+            //Keeping the Matrix itself, not a copy
             CordMatrix = InCordMatrix;
         }
 
@@ -978,9 +974,8 @@ namespace CameraRegistrationSystem_1._0
                         _Socketstring = _Socketstring.Remove(0, _Socketstring.IndexOf(";") + 1);
                     }
                 }
-                var Coordinates = new Coordinates(stringsplit[0], doublesplit[1], doublesplit[2], doublesplit[3],
+                return new Coordinates(stringsplit[0], doublesplit[1], doublesplit[2], doublesplit[3],
                     doublesplit[4], doublesplit[5], doublesplit[6], doublesplit[7], doublesplit[8], doublesplit[9]);
-                return Coordinates; //return double "ARRAY"
             }
             catch (Exception ex)
             {

@@ -65,11 +65,9 @@ namespace CameraRegistrationSystem_1._0
         //Wendet die Transformationsmatrix auf die übergebene CordMatrix an (Trackingkamera)
         public Matrix CallculateCordsMatrixWithTransMatrix(Matrix InputMatrix)
         {        
-            Matrix CordMatrix = InputMatrix;
-
             Matrix FinalMatrix = new Matrix();
             // Transform on the left: the result is the transform applied to the input matrix.
-            vtkMatrix4x4.Multiply4x4(this.Transmatrix.TransMatrix, CordMatrix.CordMatrix, FinalMatrix.CordMatrix);
+            vtkMatrix4x4.Multiply4x4(this.Transmatrix.TransMatrix, InputMatrix.CordMatrix, FinalMatrix.CordMatrix);
             FinalMatrix.MatrixtoCords(FinalMatrix.CordMatrix);
             return (FinalMatrix);           
         }
@@ -85,7 +83,7 @@ namespace CameraRegistrationSystem_1._0
             if (dialog.FileName != "")
             {
                DataContractSerializer ser = new DataContractSerializer(typeof(MatrixInElements));
-               using (FileStream writer = (FileStream)dialog.OpenFile())
+               using (Stream writer = dialog.OpenFile())
                {
                    ser.WriteObject(writer, Transmatrix.TransMatrixElemental);
                    writer.Close();
@@ -109,7 +107,7 @@ namespace CameraRegistrationSystem_1._0
             {
                 Transmatrix = new TransformationMatrix(null, null);
                 DataContractSerializer ser = new DataContractSerializer(typeof(MatrixInElements));
-                using (FileStream reader = (FileStream)dialog.OpenFile())
+                using (Stream reader = dialog.OpenFile())
                 {
                     // The stream must hold a MatrixInElements written by the save method; any
                     // other XML makes ReadObject throw.
