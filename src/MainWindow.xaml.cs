@@ -286,7 +286,7 @@ namespace CameraRegistrationSystem_1._0
             {
                 DataContractSerializer ListGridSerializer = new DataContractSerializer(typeof(List<DataGridCords>));
                 // OpenFile creates or overwrites the chosen file.
-                System.IO.FileStream XmlWriteStream = (System.IO.FileStream)SaveFileDialog1.OpenFile();
+                System.IO.Stream XmlWriteStream = SaveFileDialog1.OpenFile();
                 ListGridSerializer.WriteObject(XmlWriteStream, ListDataGrid1Cords);
                 XmlWriteStream.Close();
 
@@ -315,11 +315,10 @@ namespace CameraRegistrationSystem_1._0
             {
 
                 DataContractSerializer ListGridSerializer = new DataContractSerializer(typeof(List<DataGridCords>));
-                using (System.IO.FileStream XmlReadStream = (System.IO.FileStream)OpenFileDialog1.OpenFile())
+                using (System.IO.Stream XmlReadStream = OpenFileDialog1.OpenFile())
                 {
                     // If the dialog is cancelled, the previous list is kept, and the code below
                     // only rebinds and redraws it.
-                    ListDataGrid1Cords = new List<DataGridCords>();
                     ListDataGrid1Cords = (List<DataGridCords>)ListGridSerializer.ReadObject(XmlReadStream);
                     XmlReadStream.Close();
                 }
@@ -368,7 +367,7 @@ namespace CameraRegistrationSystem_1._0
                 }
 
                 DataContractSerializer ListGridSerializer = new DataContractSerializer(typeof(List<DataGridCords>));
-                using (System.IO.FileStream XmlWriteStream = (System.IO.FileStream)SaveFileDialog1.OpenFile())
+                using (System.IO.Stream XmlWriteStream = SaveFileDialog1.OpenFile())
                 {
                     ListGridSerializer.WriteObject(XmlWriteStream, DataGridwithMapCords);
                     XmlWriteStream.Close();
@@ -399,10 +398,9 @@ namespace CameraRegistrationSystem_1._0
             {
 
                 DataContractSerializer ListGridSerializer = new DataContractSerializer(typeof(List<DataGridCords>));
-                using (System.IO.FileStream XmlReadStream = (System.IO.FileStream)OpenFileDialog1.OpenFile())
+                using (System.IO.Stream XmlReadStream = OpenFileDialog1.OpenFile())
                 {
                     // A new list object is assigned, so the grid has to be rebound below.
-                    ListDataGrid1Cords = new List<DataGridCords>();
                     ListDataGrid1Cords = (List<DataGridCords>)ListGridSerializer.ReadObject(XmlReadStream);
                     XmlReadStream.Close();
                 }
@@ -424,13 +422,13 @@ namespace CameraRegistrationSystem_1._0
 
                     // The delegate gets the value of counter at this iteration.
                     int rowIndex = counter;
-                    ThreadStart ThreadKinectCordsTranstest2 = delegate()
+                    ThreadStart ThreadKinectCordsTrans = delegate()
                     {
                         KinectCam.PointToSkelTrans(DataGridCord.MapPointCords, rowIndex);
                         return;
                     };
 
-                    Thread T_ThreadKinectCordsTrans = new Thread(ThreadKinectCordsTranstest2);
+                    Thread T_ThreadKinectCordsTrans = new Thread(ThreadKinectCordsTrans);
                     T_ThreadKinectCordsTrans.Start();
                     // Waits 50 ms after starting each conversion thread.
                     Thread.Sleep(50);
@@ -658,7 +656,7 @@ namespace CameraRegistrationSystem_1._0
             {
                 // Saves only CenterCordsMatrix in the form that "Mittelpunkt laden" reads.
                 DataContractSerializer ListGridSerializer = new DataContractSerializer(typeof(MatrixInElements));
-                System.IO.FileStream XmlWriteStream = (System.IO.FileStream)SaveFileDialog1.OpenFile();
+                System.IO.Stream XmlWriteStream = SaveFileDialog1.OpenFile();
                 ListGridSerializer.WriteObject(XmlWriteStream, CenterCordsMatrix.ElementMatrix);
                 XmlWriteStream.Close();
 
@@ -739,7 +737,7 @@ namespace CameraRegistrationSystem_1._0
             if (OpenFileDialog1.FileName != "")
             {
                 DataContractSerializer ListGridSerializer = new DataContractSerializer(typeof(List<DataGridCords>));
-                using (System.IO.FileStream XmlReadStream = (System.IO.FileStream)OpenFileDialog1.OpenFile())
+                using (System.IO.Stream XmlReadStream = OpenFileDialog1.OpenFile())
                 {
                     ListDataGridCords_MapPoints = (List<DataGridCords>)ListGridSerializer.ReadObject(XmlReadStream);
                     XmlReadStream.Close();
@@ -795,12 +793,11 @@ namespace CameraRegistrationSystem_1._0
                     {
                         continue;
                     }
-                    Matrix KinectCordMatrix = new Matrix();
                     // Each row's tracking pose is carried into the Kinect frame as in the tracking
                     // loop. The result is compared against the same row's KinectKameraCords.
                     Matrix TrackCordMatrix = new Matrix();
                     TrackCordMatrix.CordstoMatrix(ListDataGrid3Evalu[i].TrackingKameraCords);
-                    KinectCordMatrix = BasicTransFormation.CallculateCordsMatrixWithTransMatrix(TrackCordMatrix);
+                    Matrix KinectCordMatrix = BasicTransFormation.CallculateCordsMatrixWithTransMatrix(TrackCordMatrix);
 
                     // Cords holds the transformed coordinates.
                     ListDataGrid3Evalu[i].KinectCalculatedCords = KinectCordMatrix.Cords;
@@ -862,7 +859,7 @@ namespace CameraRegistrationSystem_1._0
         /// <param name="sender"></param>
         /// <param name="e"></param>
         /// <remarks></remarks>
-        private void Button_Zeug_Einlesen_Click(object sender, RoutedEventArgs e)
+        private void Button_TransSerialisierenLoadInvert_Click(object sender, RoutedEventArgs e)
         {
             //BackTrafo ermitteln
             Transformation LoadedTransFormation = new Transformation();
