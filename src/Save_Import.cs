@@ -270,7 +270,7 @@ namespace CameraRegistrationSystem_1._0
                 // This branch runs when m00 is the largest diagonal element, so the radicand is
                 // positive. scale equals 4 * qX, which is why qX = 0.25 * scale.
                 var scale = 2.0 * Math.Sqrt(1.0 + InCordMatrix.GetElement(0, 0) - InCordMatrix.GetElement(1, 1) -
-                                                InCordMatrix.GetElement(2, 2));
+                                            InCordMatrix.GetElement(2, 2));
                 Cords.q0 = (InCordMatrix.GetElement(2, 1) - InCordMatrix.GetElement(1, 2)) / scale;
                 Cords.qX = 0.25 * scale;
                 Cords.qY = (InCordMatrix.GetElement(0, 1) + InCordMatrix.GetElement(1, 0)) / scale;
@@ -281,7 +281,7 @@ namespace CameraRegistrationSystem_1._0
                 // This branch runs when m11 is the largest diagonal element. scale equals 4 *
                 // qY.
                 var scale = 2.0 * Math.Sqrt(1.0 + InCordMatrix.GetElement(1, 1) - InCordMatrix.GetElement(0, 0) -
-                                                InCordMatrix.GetElement(2, 2));
+                                            InCordMatrix.GetElement(2, 2));
                 Cords.q0 = (InCordMatrix.GetElement(0, 2) - InCordMatrix.GetElement(2, 0)) / scale;
                 Cords.qX = (InCordMatrix.GetElement(0, 1) + InCordMatrix.GetElement(1, 0)) / scale;
                 Cords.qY = 0.25 * scale;
@@ -292,7 +292,7 @@ namespace CameraRegistrationSystem_1._0
                 // This branch runs when m22 is the largest diagonal element. scale equals 4 *
                 // qZ.
                 var scale = 2.0 * Math.Sqrt(1.0 + InCordMatrix.GetElement(2, 2) - InCordMatrix.GetElement(0, 0) -
-                                                InCordMatrix.GetElement(1, 1));
+                                            InCordMatrix.GetElement(1, 1));
                 Cords.q0 = (InCordMatrix.GetElement(1, 0) - InCordMatrix.GetElement(0, 1)) / scale;
                 Cords.qX = (InCordMatrix.GetElement(0, 2) + InCordMatrix.GetElement(2, 0)) / scale;
                 Cords.qY = (InCordMatrix.GetElement(1, 2) + InCordMatrix.GetElement(2, 1)) / scale;
